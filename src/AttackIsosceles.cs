@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+
+public class AttackIsosceles : TechCard
+{
+	private int calculatedValue;
+
+	public override TechCardOutComes calculateAttack(List<int> cardHand)
+	{
+		TechCardOutComes result = new TechCardOutComes();
+
+		// sort the list
+		cardHand.Sort();
+
+		//total sum
+		calculatedValue = cardHand.Take(3).Sum();
+
+		// correct placements
+		foreach (int card in cardHand)
+		{
+			if (card == 0)
+			{
+				result.value = calculatedValue;
+				result.isValid = false;
+				result.formula = "invalid attack";
+				return result;
+			}
+		}
+
+		if (cardHand[0] == cardHand[1] && cardHand[1] == cardHand[2])
+		{
+			result.value = calculatedValue;
+			result.isValid = false;
+			result.formula = "invalid attack";
+			return result;
+		}
+
+		if (cardHand[0] == cardHand[1] ||
+			cardHand[1] == cardHand[2] ||
+			cardHand[2] == cardHand[0])
+		{
+			calculatedValue = cardHand.Take(3).Sum() * 2;
+			result.value = calculatedValue;
+			result.isValid = true;
+			result.formula = string.Format("({0} + {1} + {2}) x 2 = {3}", cardHand[0], cardHand[1], cardHand[2], calculatedValue);
+			return result;
+
+		}
+
+		result.value = calculatedValue;
+		result.isValid = false;
+		result.formula = "invalid attack";
+		return result;
+	}
+
+	private void OnEnable()
+	{
+		this.cardName = "a1";
+		this.bcardName = "Ba1";
+		this.publicName = "Isosceles Triangle";
+		this.function = CardFunction.attack;
+		this.techType = TechCardType.AttackIsosceles;
+		this.helpText1 = "select three number cards";
+		this.minNumberCards = 3;
+		this.maxNumberCards = 3;
+		this.activationValue = null;
+	}
+}
