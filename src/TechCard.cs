@@ -209,12 +209,12 @@ public class TechCard : MonoBehaviour
 		}
 		else if (card.techType == TechCardType.AddSubtract)
 		{
-			if (gEvent == GameEvent.attack) return "Select 2 Number Cards";
+			if (gEvent == GameEvent.Player1Attack) return "Select 2 Number Cards";
 			return "Select 1 Number Card";
 		}
 		else if (card.techType == TechCardType.MultiplyDivide)
 		{
-			if (gEvent == GameEvent.attack) return "Select 2 Number Cards";
+			if (gEvent == GameEvent.Player1Attack) return "Select 2 Number Cards";
 			return "Select 1 Number Card";
 		}
 
