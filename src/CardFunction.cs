@@ -1,0 +1,9 @@
+public enum CardFunction
+{
+	attack,
+	defense,
+	both,
+	unstoppableAttack,
+	ultimateDefense,
+	counterAttack
+}

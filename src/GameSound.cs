@@ -1,0 +1,9 @@
+public enum GameSound
+{
+	attack,
+	defense,
+	damage,
+	unstoppableAttack,
+	flip,
+	shield
+}

@@ -1,0 +1,28 @@
+public enum TechCardType
+{
+	AttackIsosceles,
+	AttackExponent,
+	AttackEven,
+	AttackScalene,
+	AttackLCM,
+	AttackOdd,
+	UnstoppableComposite,
+	UnstoppablePrime,
+	UnstoppableEquilateral,
+	UnstoppableGreater,
+	UnstoppableLess,
+	UnstoppableProbability,
+	UnstoppablePi,
+	ShieldTriangle,
+	ShieldSquare,
+	ShieldPentagon,
+	ShieldHexagon,
+	ShieldOctagon,
+	UltimateDefenseCircle,
+	UltimateDefenseParallelogram,
+	UltimateDefenseTriangle,
+	CounterGolden,
+	AddSubtract,
+	MultiplyDivide,
+	Division
+}
