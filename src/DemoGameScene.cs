@@ -172,7 +172,7 @@ public class DemoGameScene : MonoBehaviour
             card.transform.position = new Vector3(2.2f * j, -3, 0);
             card.transform.localScale = new Vector3(1.1f, 1.1f, 1f);
             var card1 = GameObject.Find("opponentNumber" + i);
-            card1.transform.position = new Vector3(2.2f * j, -3, 0);
+            card1.transform.position = new Vector3(2.2f * j, 3, 0);
             card1.transform.localScale = new Vector3(1.1f, 1.1f, 1f);
         }
         for (int i = 1; i < 4; i++)
@@ -182,7 +182,7 @@ public class DemoGameScene : MonoBehaviour
             card.transform.position = new Vector3(-2.2f * i, -3, 0);
             card.transform.localScale = new Vector3(1.1f, 1.1f, 1f);
             var card1 = GameObject.Find("opponentTech" + i);
-            card1.transform.position = new Vector3(-2.2f * i, -3, 0);
+            card1.transform.position = new Vector3(-2.2f * i, 3, 0);
             card1.transform.localScale = new Vector3(1.1f, 1.1f, 1f);
         }
     }
@@ -1276,7 +1276,7 @@ public class DemoGameScene : MonoBehaviour
 
 
                              CoroutineUtils.WaitForSeconds(6f),
-                         CoroutineUtils.Do(() => insertText($"{defenseResult.defenseResult}", "player1")),
+                         CoroutineUtils.Do(() => insertText($"{defenseResult.defenseResult}", "player2")),
                             CoroutineUtils.WaitForSeconds(1f),
                             CoroutineUtils.Do(() => insertText("Player 2 takes 0 damage!", "main")),
                             CoroutineUtils.Do(() => particleEffect("defense")),
@@ -1873,9 +1873,9 @@ public class DemoGameScene : MonoBehaviour
         foreach (TechCard tech in defenseList)
         {
 
-            // This copies only the reference, so the Remove(2) further down edits the sorted list
-            // itself. Defense cards evaluated later see one fewer 2.
-            List<int> numbersInvolved = numbers;
+            // A copy of the sorted list, so the Remove(2) further down leaves the 2 for defense
+            // cards evaluated later.
+            List<int> numbersInvolved = new List<int>(numbers);
             // A division defense with a 0 in hand is tried only with 0, so calculateDefense
             // decides what dividing by zero yields.
             if (tech.techType == TechCardType.MultiplyDivide && numbersInvolved.Contains(0))
@@ -2395,9 +2395,9 @@ public class DemoGameScene : MonoBehaviour
                 foreach (var GroupValues in group)
                 {
 
-                    // The isosceles card needs a value that appears exactly twice. A triple alone
-                    // does not qualify.
-                    if (GroupValues.Count() == 2)
+                    // The isosceles card needs a value that appears at least twice. A triple still
+                    // holds a pair.
+                    if (GroupValues.Count() >= 2)
                     {
                         if (forPlayer) gameManager.player1Event.text = "select 3 numbers, 2 must be the same";
                         return true;

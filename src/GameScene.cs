@@ -1047,6 +1047,7 @@ public class GameScene : MonoBehaviour
 
     private void determineProbability(Ncard card)
     {
+        canTap = false;
         opponentActiveNumbers.Add(card.gameObject);
 
         card.enlarge(true);
@@ -1372,6 +1373,7 @@ public class GameScene : MonoBehaviour
                 if (tcard.techType == TechCardType.UnstoppableGreater || tcard.techType == TechCardType.UnstoppableLess)
                 {
                     opponentActiveNumbers.Clear();
+                    opponentNums.Clear();
                     foreach (var card in opponentNumCards)
                     {
                         Ncard number = card.GetComponent<Ncard>();
@@ -1381,8 +1383,7 @@ public class GameScene : MonoBehaviour
                         
                     }
 
-                    // Take(4) limits the sums to the first four values; opponentNums is added to
-                    // here without being cleared, so earlier entries come first.
+                    // Take(4) limits the sums to the first four values.
                     int sum1 = myNums.Take(4).Sum();
                     int sum2 = opponentNums.Take(4).Sum();
 
@@ -2123,9 +2124,9 @@ public class GameScene : MonoBehaviour
 
         foreach (var cards in validTechCards)
         {
-            // This aliases tempList instead of copying it, so numbers.Remove(2) further down also
-            // removes the 2 from tempList for every later card in this loop.
-            List<int> numbers = tempList;
+            // A copy of tempList, so numbers.Remove(2) further down leaves the 2 for every later
+            // card in this loop.
+            List<int> numbers = new List<int>(tempList);
 
             // A multiply/divide defense facing a hand with a 0 is only tried with the single
             // number 0.
@@ -2385,6 +2386,8 @@ public class GameScene : MonoBehaviour
         myActiveTech.Clear();
         myActiveNumbers.Clear();
         opponentActiveNumbers.Clear();
+        inactiveCards = 0;
+        mustPass = false;
 
 
         // The card arrays are rebuilt from tags after each replacement so later lookups see the

@@ -107,7 +107,7 @@ public class MultiGameScene : PunBehaviour {
 			number.transform.localScale = new Vector3 (1.1f, 1.1f, 1f);
 			
 			GameObject opponentNumber = GameObject.Find ("opponentNumber" + i);
-			opponentNumber.transform.position = new Vector3 (2.2f * j, -3f, 0);
+			opponentNumber.transform.position = new Vector3 (2.2f * j, 3f, 0);
 			opponentNumber.transform.localScale = new Vector3 (1.1f, 1.1f, 1f);
 		}
 		for (int i = 1; i < 4; i++) {
@@ -116,7 +116,7 @@ public class MultiGameScene : PunBehaviour {
 			tCard.transform.localScale = new Vector3 (1.1f, 1.1f, 1f);
 				
 			GameObject opponentTCard = GameObject.Find ("opponentTech" + i);
-			opponentTCard.transform.position = new Vector3 (-2.2f * i, -3f, 0);
+			opponentTCard.transform.position = new Vector3 (-2.2f * i, 3f, 0);
 			opponentTCard.transform.localScale = new Vector3 (1.1f, 1.1f, 1f);
 		}
 	}
@@ -1434,7 +1434,7 @@ public class MultiGameScene : PunBehaviour {
 		StartCoroutine (WaitAndDo (6, () => {
 			gameManager.player2Event.text = "Counter Attack Golden Ratio!";
 			gameManager.player1Health -= counter;
-			gameManager.mainEvent.text = string.Format("You take {0} x 1.6 = {1} counter attack damage!", gameManager.player2Attack, counter);
+			gameManager.mainEvent.text = string.Format("You take {0} x 1.6 = {1} counter attack damage!", damage, counter);
 			showDamage(true, false);
 			if (checkHealth()) {
 				return;
@@ -1516,7 +1516,10 @@ public class MultiGameScene : PunBehaviour {
 		myActiveTech.Clear();
 		myActiveNumbers.Clear();
 		opponentActiveNumbers.Clear();
+		opponentN.Clear();
 		activeNumberList.Clear();
+		inactiveCards = 0;
+		mustPass = false;
 		unstoppableAttack = false;
 		StartCoroutine(nextTurn(1));
 	}
@@ -1624,6 +1627,8 @@ public class MultiGameScene : PunBehaviour {
 		opponentN.Clear();
 		opponentActiveNumbers.Clear();
 		activeNumberList.Clear();
+		inactiveCards = 0;
+		mustPass = false;
 		gameManager.player1Attack = 0;
 		opponentTechCards = GameObject.FindGameObjectsWithTag("opponentTech");
 		myTechCards = GameObject.FindGameObjectsWithTag("myTech");
