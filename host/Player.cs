@@ -64,17 +64,20 @@ public class Player
 			bool faceUp = card.GetComponent<FlipCard>() == null || card.transform.eulerAngles.y > 90 || (rps != null && rps.mine);
 			string face = !faceUp ? "(face down)" : rps != null ? rps.tag : number != null ? number.value.ToString() : tech?.publicName;
 			bool selected = rps?.isActive ?? number?.isActive ?? tech?.isActive ?? false;
-			output(string.Format("{0}: {1}{2}", card.name, face, selected ? " (selected)" : string.Empty));
+			output(string.Format("{0}: {1}{2}{3}", card.name, face, selected ? " (selected)" : string.Empty, card.transform.localScale.x > 2 ? " (shown large)" : string.Empty));
 		}
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
 		{
-			output(text.name + ": " + text.text);
+			output(text.name + ": " + text.text + (text.color.a < 1 ? string.Format(" (faded to {0:0.00})", text.color.a) : string.Empty));
 		}
 		output("buttons: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Button>().Select(b => b.interactable ? b.name : b.name + " (not interactable)")));
 	}
 
+	// the texts a scene starts with are not printed as changes
 	void build(object scene)
 	{
+		Action<Text> changed = Engine.textChanged;
+		Engine.textChanged = null;
 		switch (scene)
 		{
 			case 0:
@@ -91,6 +94,7 @@ public class Player
 				match(true);
 				break;
 		}
+		Engine.textChanged = changed;
 	}
 
 	static GameObject make(string name, float x = 0, float y = 0, string tag = "Untagged")

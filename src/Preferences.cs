@@ -24,6 +24,16 @@ public class Preferences : MonoBehaviour
 	public Text winText;
 	public Text rankText;
 
+    // one copy lives through scene loads: the newest, which the menu has just made
+    static Preferences current;
+
+    void Awake()
+    {
+        if (current != null) Destroy(current.gameObject);
+        current = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
 	// Start is called before the first frame update
 	void Start()
     {

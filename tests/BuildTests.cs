@@ -7,7 +7,7 @@ public class BuildTests
 	[Fact]
 	public void theNumberDeckHoldsFourOfEachNumberShuffled()
 	{
-		UnityEngine.Random.InitState(3);
+		new Play(3);
 		var deck = NumberDeck.makeDeck();
 
 		Assert.Equal(Enumerable.Range(0, 10).SelectMany(n => Enumerable.Repeat(n, 4)), deck.OrderBy(n => n));

@@ -77,27 +77,19 @@ public class TechCardTests
 	[Fact]
 	public void theMatchDealsEveryNameInTheDeck()
 	{
-		List<string> deck = TechDeck.techCards;
-		try
+		foreach (string name in TechDeck.techCards.Distinct().ToList())
 		{
-			foreach (string name in deck.Distinct().ToList())
-			{
-				TechDeck.techCards = Enumerable.Repeat(name, 6).ToList();
-				Play play = new Play();
-				play.player.open(0);
-				play.click("play");
-				SceneManager.LoadScene(2);
-				play.run(2 * Play.frame);
+			Play play = new Play();
+			TechDeck.techCards = Enumerable.Repeat(name, 6).ToList();
+			play.player.open(0);
+			play.click("play");
+			SceneManager.LoadScene(2);
+			play.run(2 * Play.frame);
 
-				TechCard dealt = Play.find<TechCard>("techCard1");
-				Assert.Equal(name, dealt.GetType().Name);
-				Assert.False(string.IsNullOrEmpty(dealt.cardName) || string.IsNullOrEmpty(dealt.publicName));
-				Assert.Equal(name, Play.find<TechCard>("opponentTech3").GetType().Name);
-			}
-		}
-		finally
-		{
-			TechDeck.techCards = deck;
+			TechCard dealt = Play.find<TechCard>("techCard1");
+			Assert.Equal(name, dealt.GetType().Name);
+			Assert.False(string.IsNullOrEmpty(dealt.cardName) || string.IsNullOrEmpty(dealt.publicName));
+			Assert.Equal(name, Play.find<TechCard>("opponentTech3").GetType().Name);
 		}
 	}
 }
