@@ -1115,6 +1115,9 @@ public class MultiGameScene : PunBehaviour {
 					gameManager.mainEvent.text = "Both sums are equal. No Damage.";
 				}
 			}
+			if (checkHealth()) {
+				return;
+			}
 			StartCoroutine(WaitAndDo(3, () => {
 				this.photonView.RPC ("masterReplaceActive", PhotonTargets.All, new object[]{});
 			}));
@@ -1401,9 +1404,6 @@ public class MultiGameScene : PunBehaviour {
 				if (checkHealth()) {
 					return;
 				}
-				StartCoroutine (WaitAndDo (6, () => {
-					this.photonView.RPC ("masterReplaceActive", PhotonTargets.All, new object[]{});
-				}));
 			}));
 		}
 	}
