@@ -39,6 +39,9 @@ public class Peer
 			catch (IOException)
 			{
 			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}) { IsBackground = true }.Start();
 	}
 
