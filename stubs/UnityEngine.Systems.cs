@@ -16,7 +16,7 @@ namespace UnityEngine
 
 	public enum KeyCode { Q, E }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	public struct Touch
 	{
@@ -155,10 +155,8 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { return bools.TryGetValue(name, out bool value) && value; }
+		// nothing is drawn, so nothing animates
+		public void SetBool(string name, bool value) { }
 	}
 
 	public class ParticleSystem : Component

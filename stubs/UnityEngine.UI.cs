@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI: texts, buttons and images.
+// Stand-in for the Unity engine's UI and scene loading: texts, buttons, images, button events and SceneManager.
 using System;
 using System.Collections.Generic;
 
@@ -55,7 +55,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

@@ -89,10 +89,10 @@ public class GameTests
 	}
 
 	[Fact]
-	public void aRoundAgainstTheComputer()
+	public void aRoundAgainstTheComputerWithItsEffects()
 	{
 		Play play = new Play();
-		play.deal(3, "MultiplyDivide");
+		play.deal(9, "MultiplyDivide");
 		play.match(true);
 		TechCard used = Play.find<TechCard>("techCard1");
 
@@ -100,17 +100,28 @@ public class GameTests
 		play.tap("number1");
 		play.tap("number2");
 		play.click("action");
-		play.until("mainEvent", "Player 2 takes 3 damage!");
-		Assert.Equal("7", Play.text("player2Health"));
+		play.until("mainEvent", "Player 2 takes 9 damage!");
+		Assert.Equal("1", Play.text("player2Health"));
 
 		play.until("mainEvent", "Your Turn to Defend");
 		Assert.NotSame(used, Play.find<TechCard>("techCard1"));
 		play.tap("techCard2");
 		play.tap("number1");
 		play.click("action");
-		play.until("mainEvent", "You took 3 damage!");
-		Assert.Equal("7", Play.text("player1Health"));
+		play.until("mainEvent", "You took 9 damage!");
+		Assert.Equal("1", Play.text("player1Health"));
+		play.run(0.1f);
+		Assert.NotEqual(0f, GameObject.Find("Main Camera").transform.position.x);
+		Assert.True(Play.find<ParticleSystem>("attack").isPlaying);
+		play.run(1);
+		Assert.Equal(0f, GameObject.Find("Main Camera").transform.position.x);
 		play.until("mainEvent", "Your Turn to Attack");
+
+		play.player.command("key E");
+		play.run(0.25f);
+		Assert.InRange(Play.find<Text>("mainEvent").color.a, 0.1f, 0.9f);
+		play.run(0.5f);
+		Assert.True(Play.find<Text>("mainEvent").color.a <= 0);
 		Assert.Empty(Engine.errors);
 	}
 
@@ -261,28 +272,5 @@ public class GameTests
 		play.click("quitDemo");
 		Assert.NotNull(GameObject.Find("play"));
 		Assert.Empty(Engine.errors);
-	}
-
-	[Fact]
-	public void damageShakesTheCameraAndKeysFadeTheTexts()
-	{
-		Play play = new Play();
-		play.deal(9, "MultiplyDivide");
-		play.match(false);
-		play.until("mainEvent", "Your Turn to Defend");
-		foreach (string card in new[] { "techCard1", "number1" }) play.tap(card);
-		play.click("action");
-		play.until("mainEvent", "You took 9 damage!");
-		play.run(0.1f);
-		Assert.NotEqual(0f, GameObject.Find("Main Camera").transform.position.x);
-		Assert.True(Play.find<ParticleSystem>("attack").isPlaying);
-		play.run(1);
-		Assert.Equal(0f, GameObject.Find("Main Camera").transform.position.x);
-
-		play.player.command("key E");
-		play.run(0.25f);
-		Assert.InRange(Play.find<Text>("mainEvent").color.a, 0.1f, 0.9f);
-		play.run(0.5f);
-		Assert.True(Play.find<Text>("mainEvent").color.a <= 0);
 	}
 }
