@@ -242,7 +242,7 @@ public class Player
 			multi.player2Box = player2Box;
 			multi.actionButton = button("action", multi.action);
 			multi.passButton = button("pass", multi.pass);
-			button("leave", multi.LeaveRoom);
+			button("leave", multi.LeaveRoom).onClick.AddListener(LoadSceneOnClick.ReturnMainMenu);
 			return;
 		}
 

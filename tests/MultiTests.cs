@@ -148,4 +148,16 @@ public class MultiTests
 		Assert.Equal("[true,12,4,\"techCard1\"]", JsonSerializer.Serialize(peer.expect(play, "remoteGreaterLess")));
 		peer.close();
 	}
+
+	[Fact]
+	public void leavingCountsALossForTheLeaverAndOpensTheMenu()
+	{
+		Play play = new Play();
+		Peer peer = Peer.link(play, true);
+		play.click("leave");
+		peer.expect(play, "notifyForfeit");
+		Assert.Equal(1, PlayerPrefs.GetInt("losses"));
+		play.until("credits", "9 credits");
+		peer.close();
+	}
 }
