@@ -456,9 +456,6 @@ public class MultiGameScene : PunBehaviour {
 			insertText(string.Format("You took {0} damage!", gameManager.player2Attack), "main");
 			gameManager.player1Health -= gameManager.player2Attack;
 			showDamage(true, false);
-			if (checkHealth()) {
-				return;
-			}
 		}
 
 		if (tech) {
@@ -478,7 +475,7 @@ public class MultiGameScene : PunBehaviour {
 				this.photonView.RPC("remotePass", PhotonTargets.Others, new object[]{passedCard, 1, false});
 			}
 		}
-
+		checkHealth();
 	}
 
 	void fadeInText(Text text) {
@@ -574,7 +571,7 @@ public class MultiGameScene : PunBehaviour {
 				CoroutineUtils.Do(() => doDefense()),
 				CoroutineUtils.WaitForSeconds(3),
 				CoroutineUtils.Do(() => {
-				this.photonView.RPC ("masterReplaceActive", PhotonTargets.All, new object[]{});
+				if (!newGame) this.photonView.RPC ("masterReplaceActive", PhotonTargets.All, new object[]{});
 			})
 			));
 		}

@@ -160,4 +160,38 @@ public class MultiTests
 		play.until("credits", "9 credits");
 		peer.close();
 	}
+
+	[Fact]
+	public void aFatalPassEndsTheGameOnBothSides()
+	{
+		// the game defends, passes and dies of it: the other side hears of the pass before the game over
+		Play play = new Play();
+		Peer peer = Peer.link(play, false);
+		play.until("mainEvent", "Waiting to Defend");
+		peer.send("remoteNumbers", new[] { 9, 9, 9, 9 }, new[] { 9, 9, 9, 9 });
+		string[] multiply = { "MultiplyDivide", "MultiplyDivide", "MultiplyDivide" };
+		peer.send("remoteTechs", multiply, multiply);
+		peer.send("remoteAttack", "techCard1", new[] { 0, 1 }, false);
+		play.until("mainEvent", "Your Turn to Defend");
+		play.click("pass");
+		play.tap("number1");
+		peer.expect(play, "remotePass");
+		peer.expect(play, "remotePlayAgain");
+		peer.close();
+
+		// the game attacks: the other side's fatal pass shows its damage, counts the win and replaces no cards
+		play = new Play();
+		play.deal(9, "MultiplyDivide");
+		peer = Peer.link(play, true);
+		foreach (string card in new[] { "techCard1", "number1", "number2" }) play.tap(card);
+		play.click("action");
+		peer.expect(play, "remoteAttack");
+		peer.send("remotePass", "opponentNumber1", 1, false);
+		peer.send("remotePlayAgain", false);
+		play.until("mainEvent", "Game Over, you won! ");
+		Assert.True(play.printed("mainEvent: peer took 81 damage!"));
+		Assert.Equal(1, PlayerPrefs.GetInt("wins"));
+		Assert.Throws<Xunit.Sdk.XunitException>(() => peer.expect(play, "masterReplaceActive", 6));
+		peer.close();
+	}
 }
