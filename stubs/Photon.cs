@@ -92,6 +92,8 @@ public static class PhotonNetwork
 		string otherName = JsonSerializer.Deserialize<string>(reader.ReadLine());
 		received.Clear();
 		new Thread(() => read(reader)) { IsBackground = true }.Start();
+		// a link after a leave keeps the handler the first one made
+		if (GameObject.Find("PhotonHandler") != null) return otherName;
 		GameObject handler = new GameObject("PhotonHandler");
 		handler.AddComponent<PhotonHandler>();
 		UnityEngine.Object.DontDestroyOnLoad(handler);
