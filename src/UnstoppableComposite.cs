@@ -27,12 +27,12 @@ public class UnstoppableComposite : TechCard
 
 		calculatedValue = cardHand.Sum();
 		result.value = calculatedValue;
-		bool value = isPrime(calculatedValue);
+		bool value = calculatedValue < 2 || isPrime(calculatedValue);
 
 		if (value)
 		{
 			result.isValid = false;
-			result.formula = string.Format("The attack backfired! {0} is prime", calculatedValue);
+			result.formula = string.Format("The attack backfired! {0} is {1}", calculatedValue, calculatedValue < 2 ? "not composite" : "prime");
 		}
 		else
 		{

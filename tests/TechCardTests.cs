@@ -72,6 +72,7 @@ public class TechCardTests
 		Assert.Equal("3.14 x 5 = 16", pi.formula);
 		Assert.Equal(16, pi.value);
 		Assert.False(card<UnstoppablePi>().calculateAttack(new List<int> { 0 }).isValid);
+		Assert.False(card<UnstoppableComposite>().calculateAttack(new List<int> { 1 }).isValid);
 	}
 
 	[Fact]
