@@ -25,9 +25,10 @@ public class MultiTests
 		Assert.Equal(9, PlayerPrefs.GetInt("credits"));
 
 		foreach (string place in new[] { "techCard1", "techCard2", "opponentTech1", "opponentTech2" }) play.swap(place, "MultiplyDivide");
+		play.swap("techCard3", "ShieldSquare");
 		Play.numbers("number", 3, 3, 3, 3);
 		Play.numbers("opponentNumber", 3, 3, 3, 3);
-		foreach (string card in new[] { "techCard1", "number1", "number2" }) play.tap(card);
+		foreach (string card in new[] { "techCard3", "techCard3", "techCard1", "number1", "number2" }) play.tap(card);
 		play.click("action");
 		Assert.Equal("[\"techCard1\",[0,1],false]", JsonSerializer.Serialize(peer.expect(play, "remoteAttack")));
 
@@ -51,6 +52,12 @@ public class MultiTests
 		play.until("mainEvent", "Your Turn to Attack");
 		Assert.Throws<Xunit.Sdk.XunitException>(() => peer.expect(play, "remoteReplaceCards", 10));
 		Assert.Equal("7", Play.text("player1Health"));
+
+		// two refusals in the first turn and one now don't force a pass
+		play.swap("techCard1", "MultiplyDivide");
+		foreach (string card in new[] { "techCard3", "techCard1", "number1", "number2" }) play.tap(card);
+		play.click("action");
+		peer.expect(play, "remoteAttack");
 		peer.close();
 	}
 
