@@ -1001,6 +1001,7 @@ public class DemoGameScene : MonoBehaviour
                 validTechCards.Add(card);
             }
         }
+        myActiveNumbers.Clear();
 
         // If no tech card fits the hand, player 1 discards a random tech card and play passes
         // straight to player 2.
@@ -1138,6 +1139,7 @@ public class DemoGameScene : MonoBehaviour
                 if (selectedNums.Contains(num.value))
                 {
                     num.enlarge(false);
+                    myActiveNumbers.Add(card);
                     selectedNums.Remove(num.value);
                 }
             }
