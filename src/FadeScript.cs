@@ -26,6 +26,7 @@ public class FadeScript : MonoBehaviour {
             i.color = new Color(i.color.r, i.color.g, i.color.b, i.color.a + (Time.deltaTime / t) * 2);
             yield return null;
         }
+        i.transform.localScale = new Vector3(1, 1, 1);
     }
 
     /// <summary>
