@@ -914,7 +914,7 @@ public class MultiGameScene : PunBehaviour {
 				gameManager.playSound (GameSound.unstoppableAttack);
 				showDamage(false, true);
 				insertText(String.Format("{0} takes {1} damage!", otherName, damage), "main");
-				insertText(String.Format("4 x {0} = {1}", max, damage), "player1");
+				insertText(String.Format("{0} x {1} = {2}", 4/count, max, damage), "player1");
 				if (checkHealth()) {
 					return;
 				}
@@ -981,7 +981,8 @@ public class MultiGameScene : PunBehaviour {
 				gameManager.player1Health -= damage;
 				showDamage(true, true);
 				insertText(String.Format("You take {0} damage!", damage), "main");
-				insertText(String.Format("4 x {0} = {1}", damage/4, damage), "player2");
+				int max = myNumCards.Max(o => o.GetComponent<Ncard>().value);
+				insertText(String.Format("{0} x {1} = {2}", 4/myNumCards.Count(o => o.GetComponent<Ncard>().value == max), max, damage), "player2");
 			} else {
 				gameManager.player2Health -= damage;
 				showDamage(false, false);
