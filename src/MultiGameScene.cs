@@ -152,7 +152,7 @@ public class MultiGameScene : PunBehaviour {
 		unfadeObject (shownCard);
 
 		oldPosition = shownCard.transform.position;
-		TechCard card = shownCard.GetComponent<TechCard>() as TechCard;
+		TechCard card = shownCard.GetComponent<TechCard>();
 		string x = String.Format ("{0}", card.bcardName);
 		shownCard.GetComponent<SpriteRenderer> ().sprite = Resources.Load(x, typeof(Sprite)) as Sprite;
 		shownCard.GetComponent<SpriteRenderer> ().sortingLayerName = "BigCard";
@@ -163,7 +163,7 @@ public class MultiGameScene : PunBehaviour {
 	}
 
 	void reposition(GameObject card) {
-		TechCard tcard = card.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = card.GetComponent<TechCard>();
 		string x = String.Format ("{0}", tcard.cardName);				
 		card.GetComponent<SpriteRenderer> ().sprite = Resources.Load(x, typeof(Sprite)) as Sprite;
 		card.GetComponent<SpriteRenderer> ().sortingLayerName = "Object";
@@ -320,7 +320,7 @@ public class MultiGameScene : PunBehaviour {
 	private List<int> opponentNumbers() {
 		List<int> numbers = new List<int>();
 		foreach(GameObject number in opponentNumCards) { 
-			Ncard n = number.GetComponent<Ncard>() as Ncard;
+			Ncard n = number.GetComponent<Ncard>();
 			numbers.Add(n.value);
 		}
 		return numbers;
@@ -412,13 +412,13 @@ public class MultiGameScene : PunBehaviour {
 	void fadeAll() {
 		canTap = false;
 		foreach (GameObject t in myTechCards) {
-			TechCard tcard = t.GetComponent<TechCard>() as TechCard;
+			TechCard tcard = t.GetComponent<TechCard>();
 			if (!tcard.isActive) {
 				fadeObject(t);
 			}
 		}
 		foreach (GameObject n in myNumCards) {
-			Ncard num = n.GetComponent<Ncard>() as Ncard;
+			Ncard num = n.GetComponent<Ncard>();
 			if (!num.isActive) {
 				fadeObject(n);
 			}
@@ -438,7 +438,7 @@ public class MultiGameScene : PunBehaviour {
 
 	void deactivateNumber() {
 		GameObject n = myActiveNumbers [0];
-		Ncard num = n.GetComponent<Ncard>() as Ncard;
+		Ncard num = n.GetComponent<Ncard>();
 		num.deactivate (false, gameManager.tablet);
 		gameManager.playSound (GameSound.flip);
 		myActiveNumbers.RemoveAt (0);
@@ -545,11 +545,11 @@ public class MultiGameScene : PunBehaviour {
 	void remotePass(string objectName, int toggle, bool attack) {
 		GameObject card = GameObject.Find (objectName);
 		if (toggle == 0) {
-			TechCard techcard = card.GetComponent<TechCard>() as TechCard;
+			TechCard techcard = card.GetComponent<TechCard>();
 			techcard.enlarge(true);
 			opponentActiveTech.Add(card);
 		} else {
-			Ncard numcard = card.GetComponent<Ncard>() as Ncard;
+			Ncard numcard = card.GetComponent<Ncard>();
 			numcard.enlarge(true);
 			opponentActiveNumbers.Add(card);
 		}
@@ -592,7 +592,7 @@ public class MultiGameScene : PunBehaviour {
 		List<int> remoteNums = new List<int> ();
 		foreach(int n in nIndex) {
 			GameObject card = GameObject.Find("opponentNumber" + (n+1));
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			number.enlarge(true);
 			remoteNums.Add(number.value);
 			opponentActiveNumbers.Add(card);
@@ -600,7 +600,7 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 		TechCardOutComes attack = tcard.calculateAttack(remoteNums);
 		gameManager.player2Attack = attack.value;
@@ -626,7 +626,7 @@ public class MultiGameScene : PunBehaviour {
 		List<int> remoteNums = new List<int> ();
 		foreach(int n in nIndex) {
 			GameObject card = GameObject.Find("opponentNumber" + (n+1));
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			number.enlarge(true);
 			remoteNums.Add(number.value);
 			opponentActiveNumbers.Add(card);
@@ -634,7 +634,7 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 		TechCardOutComes attack = tcard.calculateAttack(remoteNums);
 		gameManager.player2Attack = attack.value;
@@ -727,12 +727,12 @@ public class MultiGameScene : PunBehaviour {
 		}
 		if (hit && canTap) {
 			if (probabilityTime && tag == "opponentNumber") {
-				Ncard number = hit.transform.gameObject.GetComponent<Ncard>() as Ncard;
+				Ncard number = hit.transform.gameObject.GetComponent<Ncard>();
 				determineProbability(number);
 				return;
 			}
 			if (tag == "myTech") {
-				TechCard card = hit.transform.gameObject.GetComponent<TechCard>() as TechCard;
+				TechCard card = hit.transform.gameObject.GetComponent<TechCard>();
 				if (probabilityTime) {
 					endProbabilityTime(false);
 				}
@@ -762,7 +762,7 @@ public class MultiGameScene : PunBehaviour {
 						if (card.techType == TechCardType.UnstoppableGreater || card.techType == TechCardType.UnstoppableLess) {
 							myNumCards = GameObject.FindGameObjectsWithTag("myNumber");
 							foreach(GameObject n in myNumCards) {
-								Ncard num = n.GetComponent<Ncard>() as Ncard;
+								Ncard num = n.GetComponent<Ncard>();
 								num.enlarge(false);
 								myActiveNumbers.Add(n);
 							}
@@ -776,7 +776,7 @@ public class MultiGameScene : PunBehaviour {
 					}
 				}
 			} else if (tag == "myNumber") {
-				Ncard num = hit.transform.gameObject.GetComponent<Ncard>() as Ncard;
+				Ncard num = hit.transform.gameObject.GetComponent<Ncard>();
 				if (isPassing) {
 					canTap = false;
 					addCard(num);
@@ -842,7 +842,7 @@ public class MultiGameScene : PunBehaviour {
 		gameManager.player2Event.text = "try to tap the highest number card";
 		List<int> numbers = new List<int>();
 		foreach(GameObject card in opponentNumCards) { 
-			Ncard n = card.GetComponent<Ncard>() as Ncard;
+			Ncard n = card.GetComponent<Ncard>();
 			numbers.Add(n.value);
 		}
 		int max = numbers.Max();
@@ -882,7 +882,7 @@ public class MultiGameScene : PunBehaviour {
 		card.enlarge(true);
 		List<int> numbers = new List<int>();
 		foreach(GameObject o in opponentNumCards) { 
-			Ncard n = o.GetComponent<Ncard>() as Ncard;
+			Ncard n = o.GetComponent<Ncard>();
 			numbers.Add(n.value);
 		}
 		int max = numbers.Max();
@@ -922,7 +922,7 @@ public class MultiGameScene : PunBehaviour {
 		} else {
 			fadeObject(card.gameObject);
 			foreach(GameObject o in opponentNumCards) { 
-				Ncard n = o.GetComponent<Ncard>() as Ncard;
+				Ncard n = o.GetComponent<Ncard>();
 				if (n.value == max) {
 					sum++;
 					name = o.gameObject.name;
@@ -958,7 +958,7 @@ public class MultiGameScene : PunBehaviour {
 			string number = "number" + n;
 			GameObject go = GameObject.Find(number);
 			myActiveNumbers.Add(go);
-			Ncard card = go.GetComponent<Ncard>() as Ncard;
+			Ncard card = go.GetComponent<Ncard>();
 			card.enlarge(false);
 			if (card.value == damage) {
 				fadeObject(go);
@@ -966,7 +966,7 @@ public class MultiGameScene : PunBehaviour {
 		}
 		GameObject techCard = GameObject.Find("opponentTech" + tech);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 
 		removeText("player1");
@@ -1060,20 +1060,20 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 		myNumCards = GameObject.FindGameObjectsWithTag("myNumber");
 		opponentNumCards = GameObject.FindGameObjectsWithTag("opponentNumber");
 		List<int> myNums = new List<int>();
 		List<int> opponentNums = new List<int>();
 		foreach (GameObject o in opponentNumCards) {
-			Ncard number = o.GetComponent<Ncard>() as Ncard;
+			Ncard number = o.GetComponent<Ncard>();
 			number.enlarge(true);
 			opponentActiveNumbers.Add(o);
 			opponentNums.Add(number.value);
 		}
 		foreach (GameObject m in myNumCards) {
-			Ncard number = m.GetComponent<Ncard>() as Ncard;
+			Ncard number = m.GetComponent<Ncard>();
 			number.enlarge(false);
 			myActiveNumbers.Add(m);
 			myNums.Add(number.value);
@@ -1125,7 +1125,7 @@ public class MultiGameScene : PunBehaviour {
 	private void player1Attack() {
 		List<int> myNums = new List<int> ();
 		foreach(GameObject card in myActiveNumbers) {
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			myNums.Add(number.value);
 		}
 
@@ -1146,7 +1146,7 @@ public class MultiGameScene : PunBehaviour {
 					opponentActiveNumbers.Clear ();
 					opponentNumCards = GameObject.FindGameObjectsWithTag("opponentNumber");
 					foreach (GameObject o in opponentNumCards) {
-						Ncard number = o.GetComponent<Ncard>() as Ncard;
+						Ncard number = o.GetComponent<Ncard>();
 						number.enlarge(true);
 						opponentActiveNumbers.Add(o);
 						opponentN.Add(number.value);
@@ -1164,7 +1164,7 @@ public class MultiGameScene : PunBehaviour {
 					List <int> opponentNumArray = opponentNumbers();
 					opponentTechCards = GameObject.FindGameObjectsWithTag("opponentTech");
 					foreach (GameObject t in opponentTechCards) {
-						TechCard otcard = t.GetComponent<TechCard>() as TechCard;
+						TechCard otcard = t.GetComponent<TechCard>();
 						if (otcard.function == CardFunction.ultimateDefense) {
 							if (opponentNumArray.Contains(2)) {
 								canCounter = true;
@@ -1218,7 +1218,7 @@ public class MultiGameScene : PunBehaviour {
 		List<int> remoteNums = new List<int> ();
 		foreach(int n in nIndex) {
 			GameObject card = GameObject.Find("opponentNumber" + (n+1));
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			number.enlarge(true);
 			remoteNums.Add(number.value);
 			opponentActiveNumbers.Add(card);
@@ -1227,7 +1227,7 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 
 		StartCoroutine(WaitAndDo(3, () => {
@@ -1295,7 +1295,7 @@ public class MultiGameScene : PunBehaviour {
 		List<int> remoteNums = new List<int> ();
 		foreach(int n in nIndex) {
 			GameObject card = GameObject.Find("opponentNumber" + (n+1));
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			number.enlarge(true);
 			remoteNums.Add(number.value);
 			opponentActiveNumbers.Add(card);
@@ -1303,7 +1303,7 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 
 		gameManager.gameEvent = GameEvent.Player1Defense;
@@ -1356,7 +1356,7 @@ public class MultiGameScene : PunBehaviour {
 		}
 		List<int> myNums = new List<int>();
 		foreach(GameObject card in myActiveNumbers) {
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			myNums.Add(number.value);
 		}
 		int[] selectedNum = activeNumberList.ToArray();
@@ -1412,7 +1412,7 @@ public class MultiGameScene : PunBehaviour {
 		List<int> remoteNums = new List<int> ();
 		foreach(int n in nIndex) {
 			GameObject card = GameObject.Find("opponentNumber" + (n+1));
-			Ncard number = card.GetComponent<Ncard>() as Ncard;
+			Ncard number = card.GetComponent<Ncard>();
 			number.enlarge(true);
 			remoteNums.Add(number.value);
 			opponentActiveNumbers.Add(card);
@@ -1420,7 +1420,7 @@ public class MultiGameScene : PunBehaviour {
 		char lastChar = tIndex[tIndex.Length - 1];
 		GameObject techCard = GameObject.Find("opponentTech" + lastChar);
 		opponentActiveTech.Add(techCard);
-		TechCard tcard = techCard.GetComponent<TechCard>() as TechCard;
+		TechCard tcard = techCard.GetComponent<TechCard>();
 		tcard.enlarge(true);
 		gameManager.player2Event.text = "Preparing Counter Attack";
 		gameManager.mainEvent.text = string.Format("{0} takes {1} damage!",  otherName, damage);
@@ -1718,7 +1718,7 @@ public class MultiGameScene : PunBehaviour {
 	bool validateTechCards(TechCard activeCard, List<GameObject> numberHand, bool forPlayer) {
 		List<int> numArray = new List<int> ();
 		foreach(GameObject number in numberHand) {
-			Ncard n = number.GetComponent<Ncard>() as Ncard;
+			Ncard n = number.GetComponent<Ncard>();
 			numArray.Add(n.value);
 		}
 		if (gameManager.gameEvent == GameEvent.Player1Defense || gameManager.gameEvent == GameEvent.Player2Defense) {
@@ -1743,7 +1743,7 @@ public class MultiGameScene : PunBehaviour {
 			}
 			if (gameManager.gameEvent == GameEvent.Player2Defense && activeCard.techType == TechCardType.Division) {
 				foreach(GameObject card in numberHand) {
-					Ncard n = card.GetComponent<Ncard>() as Ncard;
+					Ncard n = card.GetComponent<Ncard>();
 					if (n.value != 0 && gameManager.player1Attack % n.value == 0) {
 						if (forPlayer) {
 							gameManager.player1Event.text = "select 3 number cards, 2 numbers must be the same";

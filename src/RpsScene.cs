@@ -98,7 +98,7 @@ public class RpsScene : MonoBehaviour
 	/// <param name="named"></param>
 	private void particleEffect(string named)
 	{
-		GameObject forParticle = (GameObject)GameObject.Find(named);
+		GameObject forParticle = GameObject.Find(named);
 		ParticleSystem explosion = forParticle.GetComponent<ParticleSystem>();
 		ParticleSystem.EmissionModule em = explosion.emission;
 		em.enabled = true;
