@@ -312,8 +312,7 @@ public class DemoGameScene : MonoBehaviour
 
             string newTech = techDeck[0];
             var cardType = System.Type.GetType(newTech);
-            var cardRef = card.AddComponent(cardType);
-            var techComponent = cardRef as TechCard;
+            var techComponent = (TechCard)card.AddComponent(cardType);
             techDeck.RemoveAt(0);
 
             var name = $"{ techComponent.cardName}";
@@ -337,8 +336,7 @@ public class DemoGameScene : MonoBehaviour
             }
             techDeck.RemoveAt(0);
             var cardType = System.Type.GetType(newTech);
-            var cardRef = card.AddComponent(cardType);
-            var techComponent = cardRef as TechCard;
+            var techComponent = (TechCard)card.AddComponent(cardType);
             var name = $"{ techComponent.cardName}";
             var child = card.gameObject.transform.Find("front").gameObject;
             if (child != null)
@@ -2100,8 +2098,7 @@ public class DemoGameScene : MonoBehaviour
 
             }
             var cardType = System.Type.GetType(newTech);
-            var cardRef = card.AddComponent(cardType);
-            var techComponent = cardRef as TechCard;
+            var techComponent = (TechCard)card.AddComponent(cardType);
             // Removal happens after AddComponent here. In the opponent loop it happens before, but
             // both read techDeck[0] first, so the order has the same effect.
             techDeck.RemoveAt(0);
@@ -2184,8 +2181,7 @@ public class DemoGameScene : MonoBehaviour
 
             techDeck.RemoveAt(0);
             var cardType = System.Type.GetType(newTech);
-            var cardRef = card.AddComponent(cardType);
-            var techComponent = cardRef as TechCard;
+            var techComponent = (TechCard)card.AddComponent(cardType);
             var name = $"{ techComponent.cardName}";
             var child = card.gameObject.transform.Find("front").gameObject;
             if (child != null)
