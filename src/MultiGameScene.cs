@@ -153,8 +153,8 @@ public class MultiGameScene : PunBehaviour {
 
 		oldPosition = shownCard.transform.position;
 		TechCard card = shownCard.GetComponent<TechCard>();
-		string x = String.Format ("{0}", card.bcardName);
-		shownCard.GetComponent<SpriteRenderer> ().sprite = Resources.Load(x, typeof(Sprite)) as Sprite;
+		string name = String.Format ("{0}", card.bcardName);
+		shownCard.GetComponent<SpriteRenderer> ().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
 		shownCard.GetComponent<SpriteRenderer> ().sortingLayerName = "BigCard";
 		shownCard.transform.position = new Vector3 (0, 0, 10);
 		shownCard.transform.localScale = new Vector3 (3.5f, 3.5f, 10f);
@@ -164,8 +164,8 @@ public class MultiGameScene : PunBehaviour {
 
 	void reposition(GameObject card) {
 		TechCard tcard = card.GetComponent<TechCard>();
-		string x = String.Format ("{0}", tcard.cardName);				
-		card.GetComponent<SpriteRenderer> ().sprite = Resources.Load(x, typeof(Sprite)) as Sprite;
+		string name = String.Format ("{0}", tcard.cardName);				
+		card.GetComponent<SpriteRenderer> ().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
 		card.GetComponent<SpriteRenderer> ().sortingLayerName = "Object";
 		card.transform.position = oldPosition;
 		if (gameManager.tablet) {
@@ -234,9 +234,7 @@ public class MultiGameScene : PunBehaviour {
 				child.GetComponent<SpriteRenderer> ().sprite = Resources.Load (name, typeof(Sprite)) as Sprite;
 			}
 		}
-		string[] remoteD = remoteDeck.ToArray ();
-		string[] myD = myDeck.ToArray ();
-		this.photonView.RPC ("remoteTechs", PhotonTargets.Others, new object[]{remoteD, myD});
+		this.photonView.RPC ("remoteTechs", PhotonTargets.Others, new object[]{remoteDeck.ToArray (), myDeck.ToArray ()});
 	}
 
 	[PunRPC]
@@ -741,8 +739,8 @@ public class MultiGameScene : PunBehaviour {
 					myActiveTech.Add(card);
 					string name = hit.transform.gameObject.name;
 					char lastChar = name[name.Length - 1];
-					string just = "opponentTech" + lastChar;
-					completePass(just, true);
+					string passedCard = "opponentTech" + lastChar;
+					completePass(passedCard, true);
 					return;
 				}
 
@@ -782,8 +780,8 @@ public class MultiGameScene : PunBehaviour {
 					addCard(num);
 					string name = hit.transform.gameObject.name;
 					char lastChar = name[name.Length - 1];
-					string t = "opponentNumber" + lastChar;
-					completePass(t, false);
+					string passedCard = "opponentNumber" + lastChar;
+					completePass(passedCard, false);
 					return;
 				}
 				if (probabilityTime) {
@@ -798,8 +796,8 @@ public class MultiGameScene : PunBehaviour {
 						gameManager.playSound (GameSound.flip);
 						addCard(num);
 					} else {
-						TechCard fuc = myActiveTech[0];
-						if (fuc.techType == TechCardType.UnstoppableGreater || fuc.techType == TechCardType.UnstoppableLess) {
+						TechCard card = myActiveTech[0];
+						if (card.techType == TechCardType.UnstoppableGreater || card.techType == TechCardType.UnstoppableLess) {
 							return;
 						}
 						num.deactivate(false, gameManager.tablet);
@@ -1011,13 +1009,11 @@ public class MultiGameScene : PunBehaviour {
 
 	void greaterLessThan(TechCard tcard, int mySum, int opponentSum) {
 		gameManager.gameEvent = GameEvent.Player1Defense;
-		int p2 = opponentSum;
-		int p1 = mySum;
 		bool greater = false;
 		if (tcard.techType == TechCardType.UnstoppableGreater) {
 			greater = true;
 		}
-		this.photonView.RPC ("remoteGreaterLess", PhotonTargets.Others, new object[]{greater, p2, p1, activeTindex});
+		this.photonView.RPC ("remoteGreaterLess", PhotonTargets.Others, new object[]{greater, opponentSum, mySum, activeTindex});
 
 		if (greater) {
 			if (mySum > opponentSum) {
@@ -1792,8 +1788,8 @@ public class MultiGameScene : PunBehaviour {
 						from num in numArray
 						group num by num;
 				
-				foreach(var groupOfEight in groupQuery) {
-					if (groupOfEight.Count() == 3) {
+				foreach(var group in groupQuery) {
+					if (group.Count() == 3) {
 						if (forPlayer) {
 							gameManager.player1Event.text = "select 3 identical numbers";
 						}
@@ -1810,8 +1806,8 @@ public class MultiGameScene : PunBehaviour {
 						from num in numArray
 						group num by num;
 				
-				foreach (var groupOfEight in groupQuery) {
-					if (groupOfEight.Count() >= 2) {
+				foreach (var group in groupQuery) {
+					if (group.Count() >= 2) {
 						if (forPlayer) {
 							gameManager.player1Event.text = "select 3 numbers, 2 must be the same";
 						}
