@@ -1725,17 +1725,17 @@ public class GameScene : MonoBehaviour
                 minLength = 2;
             }
 
-            List<IEnumerable<int>> features = new List<IEnumerable<int>>();
+            List<IEnumerable<int>> validNumSets = new List<IEnumerable<int>>();
 
             foreach (var set in listSets)
             {
                 if (set.Count() >= minLength && set.Count() <= maxLength)
                 {
-                    features.Add(set);
+                    validNumSets.Add(set);
                 }
             }
 
-            foreach (var set in features)
+            foreach (var set in validNumSets)
             {
                 List<int> list = set.ToList();
                 TechCardOutComes outcome = techCard.calculateAttack(list);
@@ -1830,7 +1830,7 @@ public class GameScene : MonoBehaviour
         {
             if(selectedAttack.card.function == CardFunction.unstoppableAttack)
             {
-                bool noUltimates = false;
+                bool ultimatePlayable = false;
                 if (selectedAttack.card.techType == TechCardType.UnstoppableGreater || selectedAttack.card.techType == TechCardType.UnstoppableLess)
                 {
                     List<int> myNums = new List<int>();
@@ -1872,10 +1872,10 @@ public class GameScene : MonoBehaviour
                                 numbersInHand.Add(number);
                             }
 
-                            // noUltimates becomes true when some ultimate defense can be played.
+                            // ultimatePlayable becomes true when some ultimate defense can be played.
                             // Later cards in the loop can overwrite it.
-                            noUltimates = validateTechCards(tCard, numbersInHand, true);
-                            if(noUltimates)
+                            ultimatePlayable = validateTechCards(tCard, numbersInHand, true);
+                            if(ultimatePlayable)
                             {
                                 StartCoroutine(WaitAndDo(3, delegate ()
                                 {
@@ -1893,7 +1893,7 @@ public class GameScene : MonoBehaviour
 
                     // With no playable ultimate defense, the unstoppable attack lands in full at
                     // once.
-                    if(!noUltimates)
+                    if(!ultimatePlayable)
                     {
                         gameManager.player1Event.text = "Unstoppable Attack";
                         gameManager.mainEvent.text = string.Format("You took {0} damage!", selectedAttack.value);
@@ -2122,7 +2122,7 @@ public class GameScene : MonoBehaviour
         List<string> validDefenseResult = new List<string>();
         List<List<int>> validNumbers = new List<List<int>>();
 
-        foreach (var cards in validTechCards)
+        foreach (var tech in validTechCards)
         {
             // A copy of tempList, so numbers.Remove(2) further down leaves the 2 for every later
             // card in this loop.
@@ -2130,21 +2130,21 @@ public class GameScene : MonoBehaviour
 
             // A multiply/divide defense facing a hand with a 0 is only tried with the single
             // number 0.
-            if (cards.techType == TechCardType.MultiplyDivide && numbers.Contains(0))
+            if (tech.techType == TechCardType.MultiplyDivide && numbers.Contains(0))
             {
                 numbers = new List<int>();
                 numbers.Add(0);
             }
 
-            if (cards.function == CardFunction.ultimateDefense)  //handles equillateral, isosceles, and scalene cards
+            if (tech.function == CardFunction.ultimateDefense)  //handles equillateral, isosceles, and scalene cards
             {
-                outcome = cards.calculateDefense(numbers, attackValue);
+                outcome = tech.calculateDefense(numbers, attackValue);
                 if(outcome.isValid)
                 {
                     defenseResults.Add(outcome.value);
                     opponentDefenseValue.Add(outcome.value);
 
-                    validDefenseCards.Add(cards);
+                    validDefenseCards.Add(tech);
 
                     validFormula.Add(outcome.formula);
                     validDefenseResult.Add(outcome.defenseResult);
@@ -2155,7 +2155,7 @@ public class GameScene : MonoBehaviour
 
                     List<int> defenseNumbers = new List<int>() { 2, numbers[0] };
 
-                    if (cards.techType != TechCardType.UltimateDefenseCircle)
+                    if (tech.techType != TechCardType.UltimateDefenseCircle)
                     {
                         defenseNumbers.Add(numbers[1]);   //circle only uses 2
                     }
@@ -2169,13 +2169,13 @@ public class GameScene : MonoBehaviour
                 {
                     List<int> temp = new List<int>();
                     temp.Add(num);
-                    outcome = cards.calculateDefense(temp, attackValue);
+                    outcome = tech.calculateDefense(temp, attackValue);
                     if(outcome.isValid)
                     {
                         defenseResults.Add(outcome.value);
                         opponentDefenseValue.Add(outcome.value);
 
-                        validDefenseCards.Add(cards);
+                        validDefenseCards.Add(tech);
                         validFormula.Add(outcome.formula);
                         validDefenseResult.Add(outcome.defenseResult);
                         validNumbers.Add(temp);
@@ -2225,7 +2225,7 @@ public class GameScene : MonoBehaviour
         int index2 = defenseResults.IndexOf(defenseSelection);
 
         TechCard validCard = validDefenseCards[index2];
-        string validf = validFormula[index2];
+        string formulaUsed = validFormula[index2];
         string validDefResult = validDefenseResult[index2];
         List<int> validNum = validNumbers[index2];
 
@@ -2263,7 +2263,7 @@ public class GameScene : MonoBehaviour
         }
 
         outcome.value = defenseSelection;
-        outcome.formula = validf;
+        outcome.formula = formulaUsed;
         outcome.defenseResult = validDefResult;
         return outcome;
 
@@ -2313,8 +2313,7 @@ public class GameScene : MonoBehaviour
             string name = string.Format("{0}_card", value);
             numberDeck.RemoveAt(0);
 
-            Ncard oldCard = card.GetComponent<Ncard>();
-            oldCard.value = value;
+            num.value = value;
 
             card.GetComponent<SpriteRenderer>().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
         }
