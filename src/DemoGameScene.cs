@@ -357,10 +357,10 @@ public class DemoGameScene : MonoBehaviour
             checkNumberDeck();
 
             int newNumber = numberDeck[0];
-            string actual = $"{newNumber}_card";
+            string name = $"{newNumber}_card";
             numberDeck.RemoveAt(0);
 
-            card.GetComponent<SpriteRenderer>().sprite = Resources.Load(actual, typeof(Sprite)) as Sprite;
+            card.GetComponent<SpriteRenderer>().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
             card.GetComponent<Ncard>().value = newNumber;
         }
         foreach (GameObject card in opponentNumCards)
@@ -368,11 +368,11 @@ public class DemoGameScene : MonoBehaviour
             checkNumberDeck();
 
             int newNumber = numberDeck[0];
-            string actual = $"{newNumber}_card";
+            string name = $"{newNumber}_card";
             numberDeck.RemoveAt(0);
 
             var child = card.gameObject.transform.GetChild(0);
-            child.GetComponent<SpriteRenderer>().sprite = Resources.Load(actual, typeof(Sprite)) as Sprite;
+            child.GetComponent<SpriteRenderer>().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
             card.GetComponent<Ncard>().value = newNumber;
         }
     }
@@ -978,8 +978,8 @@ public class DemoGameScene : MonoBehaviour
         //findNumCards and put them in a list
         foreach (GameObject card in myNumCards)
         {
-            Ncard cardValue = card.GetComponent<Ncard>();
-            myNums.Add(cardValue.value);
+            Ncard num = card.GetComponent<Ncard>();
+            myNums.Add(num.value);
 
             myActiveNumbers.Add(card);
 
@@ -1437,8 +1437,8 @@ public class DemoGameScene : MonoBehaviour
         //get all the opponent numbers and put them in a list
         foreach (GameObject card in opponentNumCards)
         {
-            Ncard cardValue = card.GetComponent<Ncard>();
-            theOppenentNumbers.Add(cardValue.value);
+            Ncard num = card.GetComponent<Ncard>();
+            theOppenentNumbers.Add(num.value);
             opponentActiveNumbers.Add(card);
 
         }
@@ -1864,7 +1864,7 @@ public class DemoGameScene : MonoBehaviour
         List<int> numbers = opponentNums.OrderByDescending(i => i).ToList<int>();
         List<int> result_values = new List<int>();
         List<int> difference = new List<int>();
-        List<TechCard> technames = new List<TechCard>();
+        List<TechCard> validDefenseCards = new List<TechCard>();
         List<string> formulas = new List<string>();
         List<string> resultStrings = new List<string>();
         List<List<int>> numberSets = new List<List<int>>();
@@ -1898,7 +1898,7 @@ public class DemoGameScene : MonoBehaviour
                     result_values.Add(result.value);
 
                     difference.Add(result.value);
-                    technames.Add(tech);
+                    validDefenseCards.Add(tech);
                     formulas.Add(result.formula);
                     resultStrings.Add(result.defenseResult);
                     // Builds the card set shown: the 2 plus one more card for the circle, or plus
@@ -1931,7 +1931,7 @@ public class DemoGameScene : MonoBehaviour
                         result_values.Add(result.value);
 
                         difference.Add(result.value);
-                        technames.Add(tech);
+                        validDefenseCards.Add(tech);
                         formulas.Add(result.formula);
                         resultStrings.Add(result.defenseResult);
                         numberSets.Add(cardNum);
@@ -1985,7 +1985,7 @@ public class DemoGameScene : MonoBehaviour
         // point at a different card than the one the random or hard pick came from.
         int index = result_values.IndexOf(closestValue);
 
-        TechCard cardUsed = technames[index];
+        TechCard cardUsed = validDefenseCards[index];
         string formulaUsed = formulas[index];
         string reportUsed = resultStrings[index];
         List<int> nums = numberSets[index];
@@ -2124,10 +2124,10 @@ public class DemoGameScene : MonoBehaviour
             checkNumberDeck();
 
             int newNumber = numberDeck[0];
-            string actual = $"{newNumber}_card";
+            string name = $"{newNumber}_card";
             numberDeck.RemoveAt(0);
             oldNumber.value = newNumber;
-            theCard.GetComponent<SpriteRenderer>().sprite = Resources.Load(actual, typeof(Sprite)) as Sprite;
+            theCard.GetComponent<SpriteRenderer>().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
 
 
         }
@@ -2146,11 +2146,11 @@ public class DemoGameScene : MonoBehaviour
                 yield return new WaitForSeconds(.25f);
                 checkNumberDeck();
                 int newNumber = numberDeck[0];
-                string actual = $"{newNumber}_card";
+                string name = $"{newNumber}_card";
                 numberDeck.RemoveAt(0);
                 oldNumber.value = newNumber;
                 var child = oldNumber.gameObject.transform.Find("front").gameObject;
-                child.GetComponent<SpriteRenderer>().sprite = Resources.Load(actual, typeof(Sprite)) as Sprite;
+                child.GetComponent<SpriteRenderer>().sprite = Resources.Load(name, typeof(Sprite)) as Sprite;
             }
 
         }
@@ -2350,7 +2350,7 @@ public class DemoGameScene : MonoBehaviour
             else if (activeCard.minNumberCards == 1)
             {
                 // This hint is written even when forPlayer is false.
-                gameManager.player1Event.text = $"Select {activeCard.minNumberCards} number card"; ;
+                gameManager.player1Event.text = $"Select {activeCard.minNumberCards} number card";
 
             }
         }
@@ -2428,11 +2428,11 @@ public class DemoGameScene : MonoBehaviour
                     {
 
 
-                        gameManager.player1Event.text = $"Select up to {activeCard.maxNumberCards} number cards"; ;
+                        gameManager.player1Event.text = $"Select up to {activeCard.maxNumberCards} number cards";
                     }
                     else if (activeCard.maxNumberCards == 1)
                     {
-                        gameManager.player1Event.text = $"Select {activeCard.maxNumberCards} number card"; ;
+                        gameManager.player1Event.text = $"Select {activeCard.maxNumberCards} number card";
                     }
                     else
                         gameManager.player1Event.text = $"Select {activeCard.maxNumberCards} number cards";
