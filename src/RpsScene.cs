@@ -14,8 +14,6 @@ public class RpsScene : MonoBehaviour
 	public Text player2Event;
 	public Text mainEvent;
 
-	static System.Action gy;
-
 	// game instance fields
 	public List<GameObject> myCards = new List<GameObject>();
 	public List<GameObject> opponentCards = new List<GameObject>();
