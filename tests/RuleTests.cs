@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class MendTests
+public class RuleTests
 {
 	[Fact]
 	public void refusedCardsForceAPassOnlyUntilTheCardsAreReplaced()
